@@ -157,9 +157,11 @@ public class SimManager : MonoBehaviour {
 	
 	void Start () {
 		instance = this;
+		curLevel = PlayerPrefs.GetInt("curLevel", 1);
+		curExperience = PlayerPrefs.GetInt("curExperience", curExperience);
 		
-		// Max health grows 20% per level above 1, e.g. level 6 gives 100*(1+5/5) = 200. GainLevel
-		// uses a 10% step instead, so the two formulas disagree after a level-up.
+		// Max health grows 20% per level above 1, e.g. level 6 gives 100*(1+5/5) = 200, as in
+		// GainLevel.
 		maxHealth = Mathf.CeilToInt(100*(1+((float)(curLevel-1)/5)));
 		 
 		curHealth = maxHealth;
@@ -420,7 +422,7 @@ public class SimManager : MonoBehaviour {
 	public void EatEnemy(GameObject enemyObject){
 		ReturnCivilian(enemyObject);
 		GainExperience(150, enemyObject.transform.position);
-		Invoke("StopGainingHunger", 2);
+		Invoke("StopGainingHealth", 2);
 	}
 	
 	/// <summary>
@@ -550,8 +552,8 @@ public class SimManager : MonoBehaviour {
 			
 		//increase difficulty
 		experienceToNextLevel = Mathf.CeilToInt(2500*(1+((float)(curLevel-1)/5)));
-		// Health grows 10% per level here, e.g. level 6 gives 150.
-		maxHealth = Mathf.CeilToInt(100*(1+((float)(curLevel-1)/10)));
+		// Health grows 20% per level, as in Start.
+		maxHealth = Mathf.CeilToInt(100*(1+((float)(curLevel-1)/5)));
 		curHealth = maxHealth;
 		
 		curPlayer.SetSize(curLevel);
@@ -774,6 +776,7 @@ public class SimManager : MonoBehaviour {
 	
 	private void ShowStatsPanel(){
 		DeactivateAllPanels();
+		NGUITools.SetActive(statsPanel, true);
 		
 		AudioSource.PlayClipAtPoint(uiClickSound, Vector3.zero);
 		
@@ -784,6 +787,8 @@ public class SimManager : MonoBehaviour {
 	}
 	
 	private void DeactivateAllPanels(){
+		NGUITools.SetActive(statsPanel, false);
+		NGUITools.SetActive(resetPromptPanel, false);
 	}
 	
 	private void PauseGame(){

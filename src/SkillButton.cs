@@ -16,9 +16,9 @@ public class SkillButton : MonoBehaviour {
 	
 	public bool InUseSkill()
 	{
-		// Only a countdown that has dropped below zero allows use, and using it restarts the
-		// countdown at coolTimeMax.
-		if (coolTime <0)
+		// Only a countdown that is over allows use, and using it restarts the countdown at
+		// coolTimeMax.
+		if (coolTime <= 0)
 		{
 			coolTime = coolTimeMax;
 			return true;

@@ -25,15 +25,17 @@ public class UIFollowTarget : MonoBehaviour
 
 	[SerializeField] Camera mGUICamera;
 
-	/// <summary>
-	/// Start and Update are empty, so nothing moves yet; target and both cameras are only stored as
-	/// set in the inspector.
-	/// </summary>
 	void Start () {
-	
+		if (mGameCamera == null) {
+			mGameCamera = Camera.main;
+		}
 	}
 
+	/// <summary>
+	/// Places this object where the target appears: its viewport point on the game camera, turned
+	/// back into a world point by the GUI camera.
+	/// </summary>
 	void Update () {
-
+		transform.position = mGUICamera.ViewportToWorldPoint(mGameCamera.WorldToViewportPoint(target.position));
 	}
 }
