@@ -237,8 +237,9 @@ namespace UnityEngine {
 
 		/// <summary>OnTriggerEnter or OnTriggerExit reaches both objects, each given the other's collider.</summary>
 		public static void Trigger (GameObject a, GameObject b, bool enter) {
-			a.Send(enter ? "OnTriggerEnter" : "OnTriggerExit", b.collider, false);
-			b.Send(enter ? "OnTriggerEnter" : "OnTriggerExit", a.collider, false);
+			string message = enter ? "OnTriggerEnter" : "OnTriggerExit";
+			a.Send(message, b.collider, false);
+			b.Send(message, a.collider, false);
 		}
 
 		public static void StartNew () {
