@@ -31,7 +31,11 @@ public static class Scene {
 				style == SimManager.GameStyle.survival ? "timeTrialPanel" : "survivalPanel" }) {
 			Get<GameObject>(sim, panel).SetActive(false);
 		}
-		Set(sim, "points_PointGainLabels", Enumerable.Range(0, 3).Select(i => (UILabel)Part("points_PointGainLabel" + i, typeof(UILabel))).ToArray());
+		Set(sim, "points_PointGainLabels", Enumerable.Range(0, 3).Select(i => {
+			UILabel label = (UILabel)Part("points_PointGainLabel" + i, typeof(UILabel));
+			label.gameObject.AddComponent<TweenAlpha>().enabled = false;
+			return label;
+		}).ToArray());
 		Set(sim, "dinosaurInformationArray", new SimManager.DinoInfo[0]);
 		Set(sim, "militarySpawnPoints", new[] { Place("militarySpawnPoint0", -20), Place("militarySpawnPoint1", 20) });
 		GameObject spawner = Thing("Spawner", "Untagged", typeof(Collider), typeof(ProximityEnemySpawner));
@@ -65,12 +69,13 @@ public static class Scene {
 		if (type == typeof(GameObject)) return go;
 		if (type == typeof(Transform)) return go.transform;
 		if (type == typeof(SkillButton)) go.AddComponent<UISprite>();
-		if (type == typeof(TweenAlpha) || name.StartsWith("points_")) go.AddComponent<TweenAlpha>().enabled = false;
 		if (name == "gameCam") {
 			go.tag = "MainCamera";
 			go.transform.position = new Vector3(0, 10, -10);
 		}
-		return type == typeof(TweenAlpha) ? go.GetComponent<TweenAlpha>() : go.AddComponent(type);
+		Component part = go.AddComponent(type);
+		part.enabled = !(part is TweenAlpha);
+		return part;
 	}
 
 	static Transform Place (string name, float x) {

@@ -200,7 +200,8 @@ namespace UnityEngine {
 
 	public class MonoBehaviour : Component {
 		internal bool started;
-		public void Invoke (string methodName, float time) => Engine.timers.Add(new Engine.Timer { owner = this, method = methodName, due = Engine.now + time, repeat = -1 });
+		public void Invoke (string methodName, float time) => InvokeRepeating(methodName, time, -1);
+		/// <summary>A repeatRate below zero runs the method once.</summary>
 		public void InvokeRepeating (string methodName, float time, float repeatRate) => Engine.timers.Add(new Engine.Timer { owner = this, method = methodName, due = Engine.now + time, repeat = repeatRate });
 		public void CancelInvoke (string methodName) => Engine.timers.RemoveAll(t => t.owner == this && t.method == methodName);
 		public void StartCoroutine (string methodName) => Engine.Resume(new Engine.Timer { owner = this, routine = (IEnumerator)Engine.Call(this, methodName, true) });
