@@ -91,7 +91,7 @@ public static class Scene {
 		return go;
 	}
 
-	/// <summary>A tank for pool 2 or 3 (SimManager counts pool 3's returns as buildings), firing a heavier shell than a soldier.</summary>
+	/// <summary>A tank for pool 2 or 3, firing a heavier shell than a soldier.</summary>
 	static GameObject Tank (int poolIndex) {
 		TankScript tank = Prefab("Tank", typeof(TankScript)).GetComponent<TankScript>();
 		Set(tank, "poolIndex", poolIndex);

@@ -217,8 +217,8 @@ public class SimManager : MonoBehaviour {
 	
 	/// <summary>
 	/// Takes between minToSpawn and maxToSpawn objects from the front of pool 0, inclusive, and
-	/// detaches them from the pool holder. The pool count is never checked, so an empty pool throws
-	/// on pooledDinos[0].
+	/// detaches them from the pool holder. A pool that is still filling or already out gives what
+	/// it holds.
 	/// </summary>
 	public List<GameObject> GetDinosaurs (){
 		List<GameObject> tempDinoList = new List<GameObject>();
@@ -230,7 +230,7 @@ public class SimManager : MonoBehaviour {
 		// Random.Range with ints excludes the upper bound, hence the +1 to make maxToSpawn
 		// reachable.
 		int amountToGet = UnityEngine.Random.Range(enemyDinosaurList[curIndex].minToSpawn, enemyDinosaurList[curIndex].maxToSpawn+1); 
-		for (int i = 0; i < amountToGet; i++){
+		for (int i = 0; i < amountToGet && enemyDinosaurList[curIndex].pooledDinos.Count > 0; i++){
 			GameObject tempDino = enemyDinosaurList[curIndex].pooledDinos[0];
 			tempDino.collider.isTrigger = false;
 			// Keeps the object on the ground plane and upright while it moves under physics.
@@ -286,8 +286,8 @@ public class SimManager : MonoBehaviour {
 	}
 			
 	/// <summary>
-	/// Index chooses the pool to return to. Only index 2 counts as a tank; every other index is
-	/// counted as a building.
+	/// Index chooses the pool to return to. Indices 2 and 3, the tank pools, count as a tank; every
+	/// other index is counted as a building.
 	/// </summary>
 	public void ReturnTank(GameObject go, int index){
 		int enemyDinoIndex = index;
@@ -300,7 +300,7 @@ public class SimManager : MonoBehaviour {
 		enemyDinosaurList[enemyDinoIndex].pooledDinos.Add(go);
 		enemyDinosaurList[enemyDinoIndex].amountInPool++;
 		
-		if (index == 2){
+		if (index == 2 || index == 3){
 			tanksDestroyed++;	
 		} else {
 			buildingsDestroyed++;

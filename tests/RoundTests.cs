@@ -96,6 +96,14 @@ public class EnemyTests : Round {
 	}
 
 	[Fact]
+	public void ASpawnerGivesWhatThePoolHoldsWhileItFills () {
+		Play();
+		Enter("Spawner");
+		Assert.Equal(1, Out("Snack"));
+		Assert.Equal(0, Pool(0).amountInPool);
+	}
+
+	[Fact]
 	public void SoldiersComeEveryFiveSecondsShootAndStopAtDeath () {
 		Play();
 		Engine.Run(5.1f);
@@ -140,7 +148,7 @@ public class EnemyTests : Round {
 		Engine.Run(0.02f);
 		Assert.Equal("100", Text("totalPointsLabel"));
 		Assert.Equal(new[] { 4, 4, 2, 2 }, Enumerable.Range(0, 4).Select(i => Pool(i).amountInPool));
-		Assert.Equal(new[] { "1", "1", "1", "1" }, new[] { "stats_junkDestroyedLabel", "stats_soldiersDestroyedLabel", "stats_tanksDestroyedLabel", "stats_housesDestroyedLabel" }.Select(Text));
+		Assert.Equal(new[] { "1", "1", "2", "0" }, new[] { "stats_junkDestroyedLabel", "stats_soldiersDestroyedLabel", "stats_tanksDestroyedLabel", "stats_housesDestroyedLabel" }.Select(Text));
 	}
 
 	[Fact]
