@@ -290,15 +290,14 @@ public class SimManager : MonoBehaviour {
 	/// other index is counted as a building.
 	/// </summary>
 	public void ReturnTank(GameObject go, int index){
-		int enemyDinoIndex = index;
 		LeanTween.cancel(go);
 	    go.GetComponent<TankScript>().Deactivate();
 		go.collider.enabled = true;
 		go.SetActive(false);
 		go.transform.parent = dinoPoolHolder;
 		go.transform.position = Vector3.zero;
-		enemyDinosaurList[enemyDinoIndex].pooledDinos.Add(go);
-		enemyDinosaurList[enemyDinoIndex].amountInPool++;
+		enemyDinosaurList[index].pooledDinos.Add(go);
+		enemyDinosaurList[index].amountInPool++;
 		
 		if (index == 2 || index == 3){
 			tanksDestroyed++;	
@@ -382,9 +381,7 @@ public class SimManager : MonoBehaviour {
 	
 	private void ResetDinosaurs(){
 		for (int i = 0; i < allEnemiesList.Count; i++){
-			EnemyIdleBehavior tempDinoIdle;
-			tempDinoIdle = allEnemiesList[i].GetComponent<EnemyIdleBehavior>();
-			tempDinoIdle.ResetState();		
+			allEnemiesList[i].GetComponent<EnemyIdleBehavior>().ResetState();
 		}
 	}
 	
@@ -448,7 +445,7 @@ public class SimManager : MonoBehaviour {
 			if (curHealth <= 0){
 				PlayerKilled();
 			}
-			healthAmount = ((float)curHealth/(float)maxHealth);
+			healthAmount = ((float)curHealth/maxHealth);
 			healthSlider.sliderValue = healthAmount;
 		}
 	}
@@ -545,8 +542,7 @@ public class SimManager : MonoBehaviour {
 		curLevel++;
 			
 		// Carries over surplus experience, e.g. 2600 of 2500 starts the next level at 100.
-		int remExp = curExperience - experienceToNextLevel;
-		curExperience = remExp;
+		curExperience -= experienceToNextLevel;
 		
 		AudioSource.PlayClipAtPoint(levelUPSound, Vector3.zero);
 			
@@ -581,7 +577,7 @@ public class SimManager : MonoBehaviour {
 	}
 	
 	private void UpdateExperienceDisplay(){
-		experienceSlider.sliderValue = ((float)curExperience/(float)experienceToNextLevel);
+		experienceSlider.sliderValue = ((float)curExperience/experienceToNextLevel);
 		experienceLabel.text = GetCommaString(curExperience) + "/" + GetCommaString(experienceToNextLevel);
 	}
 	
