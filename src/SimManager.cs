@@ -511,12 +511,9 @@ public class SimManager : MonoBehaviour {
 		UpdateExperienceDisplay();
 		
 		//Update points and flash up
-		Vector3 uiPos = gameCam.WorldToScreenPoint(pointPos);
-		
 		UILabel tempLabel = points_PointGainLabels[UnityEngine.Random.Range(0, points_PointGainLabels.Length)];
 		
-		// The popup label is placed at a random offset on screen; uiPos is computed but never
-		// applied.
+		// The popup label is placed at a random offset on screen, not at pointPos.
 		tempLabel.transform.localPosition = new Vector3(UnityEngine.Random.Range(-150, 150), UnityEngine.Random.Range(50, 150), 0f);
 		
 		tempLabel.text = "+" + expGain.ToString();
