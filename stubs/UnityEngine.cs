@@ -186,7 +186,7 @@ namespace UnityEngine {
 		}
 	}
 
-	/// <summary>No renderer here: screen and viewport points are plain offsets from the camera's position.</summary>
+	/// <summary>No renderer here: viewport points are plain offsets from the camera's position.</summary>
 	public class Camera : Component {
 		public static Camera main => Engine.objects.Where(o => o.activeSelf && o.tag == "MainCamera").Select(o => o.GetComponent<Camera>()).FirstOrDefault(c => c != null);
 		public Vector3 WorldToViewportPoint (Vector3 point) => point - transform.position;
